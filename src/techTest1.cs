@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class techTest1 : MonoBehaviour
+{
+    private void OnEnable()
+    {
+        GetComponent<FxPositionManager>().LockSpiralToHead();
+    }
+}
