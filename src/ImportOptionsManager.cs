@@ -10,10 +10,10 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class ImportOptionsManager : MonoBehaviour {
     /// <summary>
-    /// Joined between the Documents path and the folder name, so the import path always uses a
-    /// backslash separator whatever the platform.
+    /// Joined between the Documents path and the folder name, so the import path uses the
+    /// platform's separator.
     /// </summary>
-    static string SLASH = @"\";
+    static string SLASH = Path.DirectorySeparatorChar.ToString();
 
     public class ImportOption {
         public string Description;
@@ -48,8 +48,8 @@ public class ImportOptionsManager : MonoBehaviour {
         }
 
 
-        // Desktop lists local import first; Android lists wireless first. Any other platform
-        // leaves both binders unset.
+        // Desktop lists local import first; Android and iPhone list wireless first. Any other
+        // platform leaves both binders unset.
         switch (currePlatform) {
             case RuntimePlatform.OSXEditor:
             case RuntimePlatform.WindowsEditor:
@@ -65,6 +65,10 @@ public class ImportOptionsManager : MonoBehaviour {
                 // android
                 PrimaryOption.SetOption(CreateOptionPhoneWireless());
                 SecondaryOption.SetOption(CreateOptionAndroidLocal());
+                break;
+            case RuntimePlatform.IPhonePlayer:
+                PrimaryOption.SetOption(CreateOptionPhoneWireless());
+                SecondaryOption.SetOption(CreateOptionIphoneLocal());
                 break;
             default:
                 break;
@@ -155,9 +159,6 @@ public class ImportOptionsManager : MonoBehaviour {
         return option;
     }
 
-    /// <summary>
-    /// Not selected by the platform switch in OnEnable.
-    /// </summary>
     ImportOption CreateOptionIphoneLocal () {
         ImportOption option = new ImportOption();
 

@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Writes the product name and version into a label, e.g. "MyApp (v1.2)".

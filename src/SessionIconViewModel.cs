@@ -67,14 +67,13 @@ public class SessionIconViewModel : DatabindingViewModelBehavior
 		SessionIcon = VelriRio.CurrentSessionModel.SessionIcon;
         // The clear button is only interactable while an icon is set.
         ClearButtonInteractable = (SessionIcon != null);
-		// UpdateAllValues only pushes the icon key; the clear button state goes out from the
-		// ClearButtonInteractable setter.
 		UpdateAllValues ();
 	}
 	
 	public override void UpdateAllValues ()
 	{
 		UpdateValue(KEY_SESSIONICON, SessionIcon);
+		UpdateValue(KEY_CLEARBUTTON_INTERACTABLE, ClearButtonInteractable);
     }
 
     public void OnClearIconClicked()

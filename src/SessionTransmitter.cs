@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using Mirror;
 using VelriRio;
 using UnityEngine;
 
@@ -61,8 +60,9 @@ public class SessionTransmitter : MonoBehaviour
     }
     
     
-    public SessionTransmissionController.WifiTransferState currentState = SessionTransmissionController.WifiTransferState.NONE;
+    public SessionTransmissionController.WifiTransferState currentState = SessionTransmissionController.WifiTransferState.OFF;
     private int serverPort = 47112;
+    [SerializeField] private string discoveryAddress = "255.255.255.255";
     private string serverIP = "";
     private string currentStatusString = "";
     private Telepathy.Client client = new Telepathy.Client();
@@ -102,7 +102,7 @@ public class SessionTransmitter : MonoBehaviour
             foreach (var broadCastAddress in IPAddressUtility.GetBroadcastAdresses())
             {
                 anyIp.Address = broadCastAddress;
-                udpClient.Send(requestData, requestData.Length, new IPEndPoint(IPAddress.Broadcast, 8888));
+                udpClient.Send(requestData, requestData.Length, new IPEndPoint(IPAddress.Parse(discoveryAddress), 8888));
             }
             cleanUpLookAroundResponses();
             if (_discoveredServers.Count != previousServerCount)

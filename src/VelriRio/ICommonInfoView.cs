@@ -1,0 +1,7 @@
+namespace VelriRio {
+    public interface ICommonInfoView {
+        void SetName(string value);
+        void SetDescription(string value);
+        void SetIsLooping(bool value);
+    }
+}
