@@ -93,7 +93,7 @@ public static class Commands
         {
             case "mouse": UnityEngine.Input.mousePosition = new Vector3(Parse<float>(w[2]), Parse<float>(w[3]), 0); break;
             case "button": UnityEngine.Input.SetMouseButton(0, w[2] == "down"); break;
-            case "axis": UnityEngine.Input.SetAxis(w[2], Parse<float>(w[3])); break;
+            case "axis": UnityEngine.Input.SetAxis(string.Join(" ", w[2..^1]), Parse<float>(w[^1])); break;
             case "key": UnityEngine.Input.SetKeyDown(Enum.Parse<KeyCode>(w[2])); break;
             default: throw new ArgumentException("input mouse|button|axis|key");
         }
