@@ -161,7 +161,6 @@ namespace Telepathy
         private volatile bool connected, connecting;
 
         public bool Connected => connected;
-        public bool Connecting => connecting;
 
         // Connects on a background thread, then queues Connected (or Disconnected on failure).
         public void Connect(string ip, int port)

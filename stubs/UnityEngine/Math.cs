@@ -104,9 +104,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f);
-        public static Color red => new Color(1f, 0f, 0f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
         public override string ToString() => "RGBA" + Mathf.Format("F3", r, g, b, a);
     }
 

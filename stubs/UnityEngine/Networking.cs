@@ -29,11 +29,9 @@ namespace UnityEngine.Networking
         UnityWebRequestAsyncOperation operation;
 
         public string url { get; set; }
-        public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone => operation != null && operation.isDone;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
@@ -45,11 +43,10 @@ namespace UnityEngine.Networking
             {
                 try
                 {
-                    using var response = await client.SendAsync(new HttpRequestMessage(new HttpMethod(method), url), cancel.Token);
-                    responseCode = (long)response.StatusCode;
+                    using var response = await client.SendAsync(new HttpRequestMessage(HttpMethod.Get, url), cancel.Token);
                     downloadHandler.bytes = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                     if (response.IsSuccessStatusCode) result = Result.Success;
-                    else { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase; }
+                    else { result = Result.ProtocolError; error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase; }
                 }
                 catch (Exception e)
                 {
