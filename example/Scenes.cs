@@ -14,7 +14,7 @@ using _Project.SessionMaker;
 
 public static class Scenes
 {
-    /// <summary>Every built object by its path, in the order of building.</summary>
+    /// <summary>Every built object by its path, in the order of building; both programs' paths differ.</summary>
     public static readonly Dictionary<string, GameObject> Objects = new Dictionary<string, GameObject>();
     static readonly List<GameObject> toActivate = new List<GameObject>();
 
@@ -78,7 +78,6 @@ public static class Scenes
 
     static void Begin(string productName)
     {
-        Objects.Clear();
         toActivate.Clear();
         Application.productName = productName;
         Application.version = "1.0";

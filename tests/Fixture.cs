@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -23,6 +24,7 @@ public abstract class Fixture : IDisposable
 
     protected Fixture()
     {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         EngineLoop.Reset();
         Application.persistentDataPath = Path.Combine(Dir, "data");
         Directory.CreateDirectory(Path.Combine(Dir, "home", "Documents"));
@@ -48,8 +50,7 @@ public abstract class Fixture : IDisposable
         return d.FullName;
     }
 
-    protected static FieldInfo Field(Type t, string name) => t.GetField(name, Any);
-    protected static void SetField(object o, string name, object v) => Field(o.GetType(), name).SetValue(o, v);
+    static FieldInfo Field(Type t, string name) => t.GetField(name, Any);
 
     protected static void Frames(int n = 2) { for (int i = 0; i < n; i++) EngineLoop.RunFrame(); }
 
@@ -116,6 +117,4 @@ public abstract class Fixture : IDisposable
         File.WriteAllBytes(PathOf(name), data);
         return PathOf(name);
     }
-
-    protected string Session(string name) => PathOf(name + ".torrador");
 }
