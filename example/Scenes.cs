@@ -18,7 +18,7 @@ public static class Scenes
     public static readonly Dictionary<string, GameObject> Objects = new Dictionary<string, GameObject>();
     static readonly List<GameObject> toActivate = new List<GameObject>();
 
-    public static GameObject Find(string path) => Objects.TryGetValue(path, out var go) ? go : null;
+    public static GameObject Find(string path) => Objects.TryGetValue(path, out var go) && go ? go : null;
 
     public static T Get<T>(string path) where T : Component => Find(path).GetComponent<T>();
 
