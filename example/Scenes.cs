@@ -158,7 +158,7 @@ public static class Scenes
         }
 
         var controller = Add<SessionTransmissionController>("Wifi");
-        Add<SessionTransmitter>("Wifi/Transmitter");
+        Add<SessionTransmitter>("Wifi/Transmitter", "discoveryAddress", "127.0.0.1");
         var wifi = Add<WifiTransferView>("Wifi", "_sessionTransmissionController", controller,
             "filesQueue", Text<TextMeshProUGUI>("Wifi/Queue"), "help", Text<TextMeshProUGUI>("Wifi/Help", "Add sessions, then start the server."),
             "status", Text<TextMeshProUGUI>("Wifi/Status"));

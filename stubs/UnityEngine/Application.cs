@@ -68,9 +68,8 @@ namespace UnityEngine
         internal const int defaultLevel = 5;
         internal static int level = defaultLevel;
 
-        public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Math.Clamp(index, 0, names.Length - 1);
+        // Six levels, "Very Low" (0) to "Ultra" (5), as Unity's default settings.
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Math.Clamp(index, 0, defaultLevel);
     }
 
     public static class Debug
