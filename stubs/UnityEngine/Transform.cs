@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get => parentT; set => SetParent(value); }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         // Keeps the local values; the object's activation follows its new parent. Unparented, it stays
         // in the scene of its former root.
