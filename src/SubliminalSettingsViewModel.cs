@@ -28,8 +28,8 @@ public class SubliminalSettingsViewModel : DatabindingViewModelBehavior
     public const string KEY_INTERVAL_INVALID = "KEY_INTERVAL_INVALID";
 
     /// <summary>
-    /// Stays null until a session loaded or updated event arrives, and the property getters throw
-    /// until then.
+    /// Picked from the current session in Start and on each session event; the property getters
+    /// throw while it is null.
     /// </summary>
     private Session.SubliminalSettings currentSubliminalSettings;
 
@@ -144,6 +144,9 @@ public class SubliminalSettingsViewModel : DatabindingViewModelBehavior
 	private void Start()
 	{
         VelriRio.EventBus.Instance.Register(this);
+        if (VelriRio.CurrentSessionModel.hasSession()) {
+            OnEvent(new VelriRio.CurrentSessionModel.SessionLoadedEvent());
+        }
 	}
 
     private void OnDestroy()

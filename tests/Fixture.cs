@@ -25,16 +25,22 @@ public abstract class Fixture : IDisposable
     protected Fixture()
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        EngineLoop.Reset();
         Application.persistentDataPath = Path.Combine(Dir, "data");
         Directory.CreateDirectory(Path.Combine(Dir, "home", "Documents"));
         Environment.SetEnvironmentVariable("HOME", Path.Combine(Dir, "home"));
         Environment.CurrentDirectory = Root;
+        Restart();
+        Console.SetIn(new StringReader(""));
+    }
+
+    /// <summary>Stops the engine and forgets the session, as quitting the program would.</summary>
+    protected static void Restart()
+    {
+        EngineLoop.Reset();
         ((List<object>)Field(typeof(EventBus), "subscribers").GetValue(EventBus.Instance)).Clear();
         Field(typeof(CurrentSessionModel), "_currentSession").SetValue(null, null);
         Field(typeof(CurrentSessionModel), "_sessionIcon").SetValue(null, null);
         Field(typeof(CurrentSessionModel), "_hasUnsavedChanges").SetValue(null, false);
-        Console.SetIn(new StringReader(""));
     }
 
     public void Dispose()

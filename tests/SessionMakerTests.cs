@@ -182,6 +182,12 @@ public class SessionMakerTests : Fixture
         Assert.Equal("calm\nfocus", Shown("Features/TextSubliminals/Input"));
         Assert.Equal("0.5", Shown("Features/TextSubliminalSettings/Opacity"));
         Assert.Equal("0 | 5 | relax", Get<TextScriptViewModel>("Features/TextScript").ScriptingInput);
+        Restart();
+        SessionMaker(newSession: false);
+        Click("Ribbon/Load", file);
+        Assert.Equal("0.5", Shown("Features/TextSubliminalSettings/Opacity"));
+        Run("Features/TextSubliminalSettings OnEndEditOpacity 0.3");
+        Assert.Equal(0.3f, CurrentSessionModel.TextSubliminalSettings.MaxOpacity);
     }
 
     [Fact]
@@ -194,6 +200,9 @@ public class SessionMakerTests : Fixture
         Run("VelriRio.CurrentSessionModel RemoveSubliminalPicture a.png");
         Assert.Equal(new[] { "b.png" }, Names());
         string file = SaveAs();
+        Click("Ribbon/New");
+        Assert.Empty(Names());
+        Click("Ribbon/Load", file);
         Run("VelriRio.CurrentSessionModel RemoveSubliminalPicture b.png");
         Assert.Empty(Names());
         Click("Ribbon/Load", file);

@@ -112,6 +112,7 @@ namespace VelriRio {
             SessionFileHandler.ResetTempFolder();
             _currentSession = new Session_1_1();
             _currentSession.Name = "NewSession1";
+            ReloadAllPicturesForSession();
             EventBus.Instance.PostEvent(new SessionLoadedEvent());
         }
         public static bool HasUnsavedChanges {
