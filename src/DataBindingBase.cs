@@ -35,7 +35,7 @@ public class DataBindingFloatToTMPInput : DataBindingBase
 
 	public override void Apply(object value)
 	{
-		input.text = Convert.ToString(value, CultureInfo.InvariantCulture);
+		input.text = Convert.ToString(value, CultureInfo.CurrentCulture);
 	}
 }
 

@@ -23,15 +23,16 @@ public class ImpressManager : MonoBehaviour {
     }
 
     private void ReadFromFile() {
-        string fileName = "Assets/Resources/legal/legal.txt";
         string downloadPath = Application.persistentDataPath + "/legal.txt";
 
-        // A downloaded legal.txt in persistent data wins over the asset path.
-        if (File.Exists(downloadPath)) {
-            fileName = downloadPath;
+        // A downloaded legal.txt in persistent data wins over the bundled Resources/legal/legal.txt,
+        // which is loaded through Resources, since the asset path exists only in the editor.
+        if (!File.Exists(downloadPath)) {
+            targetText.text = Resources.Load<TextAsset>("legal/legal").text;
+            return;
         }
 
-        StreamReader reader = new StreamReader(fileName);
+        StreamReader reader = new StreamReader(downloadPath);
         string legalText = reader.ReadToEnd();
         targetText.text = legalText;
         reader.Close();

@@ -67,6 +67,7 @@ public class SessionTransmitter : MonoBehaviour
     private string currentStatusString = "";
     private Telepathy.Client client = new Telepathy.Client();
     private Telepathy.Server server = new Telepathy.Server();
+    private UdpClient listenServer;
 
     private Dictionary<string, LookAroundServerInfo> _discoveredServers =
         new Dictionary<string, LookAroundServerInfo>();
@@ -329,8 +330,9 @@ public class SessionTransmitter : MonoBehaviour
     {
         server.Start(serverPort);
         currentState = SessionTransmissionController.WifiTransferState.WAITING_FOR_CONNECTIONS;
-        //answer broadcasts
-        UdpClient listenServer = new UdpClient(8888);
+        //answer broadcasts; a listener left from an earlier start is closed first
+        if (listenServer != null) listenServer.Close();
+        listenServer = new UdpClient(8888);
 
         byte[] responseData = Encoding.UTF32.GetBytes(SystemInfo.deviceName);
         while (currentState == SessionTransmissionController.WifiTransferState.WAITING_FOR_CONNECTIONS)
@@ -356,6 +358,7 @@ public class SessionTransmitter : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         }
 
+        listenServer.Close();
         yield return 0;
     }
 
@@ -368,6 +371,7 @@ public class SessionTransmitter : MonoBehaviour
     public void Shutdown()
     {
         server.Stop();
+        if (listenServer != null) listenServer.Close();
     }
 
     void OnDisable()

@@ -84,7 +84,7 @@ public class TextScriptViewModel : MonoBehaviour
 
 		// Add "lastLength" timestamp if enabled
 		if( AutoAddSecondsToggle && (input.EndsWith("\r\n") || input.EndsWith("\n") || input.EndsWith("\r")) ) {
-			input += lastLength + " | ";
+			input += lastLength.ToString(CultureInfo.InvariantCulture) + " | ";
 			ScriptingInput = input;
 		}
     }

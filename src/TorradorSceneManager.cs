@@ -171,9 +171,11 @@ public class TorradorSceneManager : MonoBehaviour {
             return;
         }
 
-        // Setting the current scene here means the next TransitionTo fades and unloads this scene.
+        // Setting the current scene here means the next TransitionTo fades and unloads this scene;
+        // the transition ends here, so later loads and unloads are ignored until the next one.
         currentScene = nextScene;
         nextScene = "";
+        sceneProgression = false;
 
         if (GazerObject != null) {
             GazerObject.gameObject.SetActive(true);

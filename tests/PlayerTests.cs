@@ -35,6 +35,11 @@ public class PlayerTests : Fixture
         Assert.True(Loaded("menu") && !Loaded("splash"));
         Assert.True(tracked == null && original != null);
         Assert.False(Go("Loading").activeSelf);
+        SceneManager.LoadSceneAsync("decor", LoadSceneMode.Additive);
+        Frames(3);
+        manager.TransitionTo("end");
+        Frames(40);
+        Assert.True(Loaded("end") && !Loaded("menu"));
         manager.ShutDown();
         Frames(30);
         Assert.Equal(1f, Get<CanvasGroup>("Quitting").alpha);
@@ -92,6 +97,7 @@ public class PlayerTests : Fixture
             catch (Exception) { }
         });
         Environment.SetEnvironmentVariable("LEGAL_TEXT_URL", $"http://127.0.0.1:{port}/legal");
+        Environment.CurrentDirectory = Dir; // a build runs outside the project folder
         Scenes.BuildPlayer();
         Environment.SetEnvironmentVariable("LEGAL_TEXT_URL", null);
         Frames(1);
@@ -163,6 +169,10 @@ public class PlayerTests : Fixture
         Assert.True(Go("Wifi").activeSelf && !Go("Features").activeSelf);
         Click("Wifi/Select", file);
         Assert.Equal("wifi.torrador\n", Shown("Wifi/Queue"));
+        Click("Wifi/Start");
+        Click("Ribbon/Wifi");
+        Click("Ribbon/Wifi");
+        Click("Wifi/Select", file);
         Click("Wifi/Start");
         var makerWifi = Go("Wifi");
         Assert.StartsWith("WAITING_FOR_CONNECTIONS", Shown("Wifi/Status"));

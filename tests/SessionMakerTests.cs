@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -132,9 +133,10 @@ public class SessionMakerTests : Fixture
         Assert.Equal("Error in Line 2, Line begins before last line finishes at 5", script.ErrorMessage);
         Assert.Equal(good, CurrentSessionModel.TextScript);
         Run("Features/TextScript AutoAddSecondsToggle true");
-        Run("Features/TextScript ScriptingInput 0 | 5 | relax\\n");
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        Run("Features/TextScript ScriptingInput 0 | 2.5 | relax\\n");
         Run("Features/TextScript OnInputValueChanged");
-        Assert.Equal("0 | 5 | relax\n5 | ", script.ScriptingInput);
+        Assert.Equal("0 | 2.5 | relax\n2.5 | ", script.ScriptingInput);
     }
 
     [Fact]
@@ -172,6 +174,9 @@ public class SessionMakerTests : Fixture
             Assert.Equal(new[] { "addendumV1.json", "session.json", "tone.wav" }, zip.Entries.Select(e => e.FullName).OrderBy(n => n));
         Click("Ribbon/New");
         Assert.Equal(new[] { "NewSession1", "No", "0:00" }, Texts("Summary", "Name", "Looping", "Length"));
+        Assert.True(Get<Image>("Features/General/Icon/Image").sprite == null);
+        Run("Features/General OnNameEndEdit Other");
+        Click("Ribbon/Save");
         Click("Ribbon/Load", file);
         Assert.Equal(new[] { "Deep", "Later", "Yes", "0:03" }, Texts("Summary", "Name", "Description", "Looping", "Length"));
         Assert.Equal(new[] { "Deep", "Later" }, Texts("Features/General", "Name", "Description"));

@@ -69,7 +69,7 @@ namespace OldSessionmaker
                     {
                         // Starts the new line where the script ended, e.g. "15.5 | ". The result
                         // no longer ends in a newline, so this cannot append twice.
-                        scriptText = scriptText + lastLength + " | ";
+                        scriptText = scriptText + lastLength.ToString(CultureInfo.InvariantCulture) + " | ";
                         ScriptingInput.text = scriptText;
                     }
                 }

@@ -106,12 +106,14 @@ namespace VelriRio {
 
         /// <summary>
         /// Posts SessionLoadedEvent rather than an update, so views reload every field for the
-        /// empty session.
+        /// empty session. The new session has no file path and no icon yet.
         /// </summary>
         public static void Reinitialize() {
             SessionFileHandler.ResetTempFolder();
             _currentSession = new Session_1_1();
             _currentSession.Name = "NewSession1";
+            _currentSessionPath = null;
+            _sessionIcon = null;
             ReloadAllPicturesForSession();
             EventBus.Instance.PostEvent(new SessionLoadedEvent());
         }
@@ -209,6 +211,7 @@ namespace VelriRio {
             SessionFileHandler.SaveSessionFile(_currentSession, filePath);
             // Later plain saves go to this path.
             _currentSessionPath = filePath;
+            HasUnsavedChanges = false;
         }
 
         private static void WriteIconDataToSession()
@@ -329,8 +332,15 @@ namespace VelriRio {
         #region subs
 
         public static void ReloadAllPicturesForSession() {
-            // Each call builds a new list from the files, so a list handed out earlier is not
-            // modified. Each picture gets its own texture, unlike the icon.
+            // Each call builds a new list from the files; the sprites and textures of the previous
+            // list are destroyed first, so reloads do not pile them up. Each picture gets its own
+            // texture, unlike the icon.
+            if (_sessionSubliminalPictures != null) {
+                foreach (var picture in _sessionSubliminalPictures) {
+                    UnityEngine.Object.Destroy(picture.texture);
+                    UnityEngine.Object.Destroy(picture);
+                }
+            }
             _sessionSubliminalPictures = new List<Sprite>();
             var files = SessionFileHandler.GetSublimPictures();
             if (files == null) { throw new ArgumentNullException("SessionFileHandler.GetSublimPictures()"); }

@@ -101,7 +101,7 @@ namespace VelriRio {
 
         public void OnEvent (CurrentSessionModel.SessionUpdatedSaveStatusEvent e) {
             // Save follows the unsaved flag, which is set by every model setter and cleared by a
-            // plain save.
+            // save.
             SaveSessionEnabled = CurrentSessionModel.HasUnsavedChanges;
         }
     }
