@@ -37,20 +37,20 @@ public class ImportOptionsManager : MonoBehaviour {
     [SerializeField] private bool UseDebugPlatform = false;
     [SerializeField] private RuntimePlatform DebugPlatform;
     void OnEnable () {
-        RuntimePlatform currePlatform = Application.platform;        
+        RuntimePlatform currentPlatform = Application.platform;        
         
         if (UseDebugPlatform) {
-            if (currePlatform == RuntimePlatform.WindowsEditor ||
-                currePlatform == RuntimePlatform.OSXEditor ||
-                currePlatform == RuntimePlatform.LinuxEditor) {
-                currePlatform = DebugPlatform;
+            if (currentPlatform == RuntimePlatform.WindowsEditor ||
+                currentPlatform == RuntimePlatform.OSXEditor ||
+                currentPlatform == RuntimePlatform.LinuxEditor) {
+                currentPlatform = DebugPlatform;
             }
         }
 
 
         // Desktop lists local import first; Android and iPhone list wireless first. Any other
         // platform leaves both binders unset.
-        switch (currePlatform) {
+        switch (currentPlatform) {
             case RuntimePlatform.OSXEditor:
             case RuntimePlatform.WindowsEditor:
             case RuntimePlatform.LinuxEditor:
@@ -90,9 +90,9 @@ public class ImportOptionsManager : MonoBehaviour {
             return;
         }
 
-        var thingy = Directory.CreateDirectory(desiredFolderPath);
-        if (thingy != null && thingy.Exists) {
-            Debug.Log(thingy.Name + "successfully created");
+        var createdFolder = Directory.CreateDirectory(desiredFolderPath);
+        if (createdFolder != null && createdFolder.Exists) {
+            Debug.Log(createdFolder.Name + "successfully created");
         } else {
             Debug.LogError("failed to create torrador_imports subfolder");
         }

@@ -230,12 +230,12 @@ public class SessionTransmitter : MonoBehaviour
 
         if (receivedMsgString.StartsWith(FILE_REQUEST_MESSAGE_STRING))
         {
-            var dataStrings = receivedMsgString.Split(FILELIST_SEPERATOR);
+            var dataStrings = receivedMsgString.Split(FILELIST_SEPARATOR);
             EventBus.Instance.PostEvent(new FileRequestedEvent(dataStrings[1]));
         }
     }
 
-    private const char FILELIST_SEPERATOR = '\n';
+    private const char FILELIST_SEPARATOR = '\n';
 
     private void ClientHandleDataMessage(Telepathy.Message msg)
     {
@@ -299,7 +299,7 @@ public class SessionTransmitter : MonoBehaviour
                 }
                 break;
             case FileTransferState.RECEIVING_FILELIST:
-                var receivedFileList = Encoding.UTF32.GetString(msg.data).Split(FILELIST_SEPERATOR);
+                var receivedFileList = Encoding.UTF32.GetString(msg.data).Split(FILELIST_SEPARATOR);
                 EventBus.Instance.PostEvent(new FileListReceivedEvent(receivedFileList));
                 
                 _fileTransferState = FileTransferState.IDLE;
@@ -482,7 +482,7 @@ public class SessionTransmitter : MonoBehaviour
         for (var i = 0; i < filesToBeTransmitted.Length; i++)
         {
             sb.Append(filesToBeTransmitted[i]);
-            sb.Append(FILELIST_SEPERATOR);
+            sb.Append(FILELIST_SEPARATOR);
         }
         
         server.Send(currentClientConnectionId, Encoding.UTF32.GetBytes(sb.ToString()));

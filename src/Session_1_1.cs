@@ -5,7 +5,7 @@
 public class Session_1_1 {
     /// <summary>
     /// Every wrapped property reads and writes straight through to these two objects, so changes
-    /// show up in what getSessionCore and getAddedndumV1 return.
+    /// show up in what getSessionCore and getAddendumV1 return.
     /// </summary>
     private Session _sessionCore;
     private SessionAddendumV1 _sessionAddendumV1;
@@ -73,7 +73,7 @@ public class Session_1_1 {
         return _sessionCore;
     }
 
-    public SessionAddendumV1 getAddedndumV1 () {
+    public SessionAddendumV1 getAddendumV1 () {
         return _sessionAddendumV1;
     }
 }

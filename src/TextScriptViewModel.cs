@@ -135,7 +135,7 @@ public class TextScriptViewModel : MonoBehaviour
             // not.
             bool startParse = double.TryParse(csv[0].Trim(), NumberStyles.AllowDecimalPoint, (IFormatProvider)NumberFormatInfo.InvariantInfo, out startTime);
             bool stayParse = double.TryParse(csv[1].Trim(), NumberStyles.AllowDecimalPoint, (IFormatProvider)NumberFormatInfo.InvariantInfo, out stayTime);
-            string text2 = csv[2].TrimStart(); // First delete begin Whitespace or Tabs
+            string displayText = csv[2].TrimStart(); // First delete begin Whitespace or Tabs
             
             if( startParse == false ) {
                 SetError("Error in Line " + (index+1) + ", could not parse StartTime");
@@ -152,7 +152,7 @@ public class TextScriptViewModel : MonoBehaviour
                 return;
             }
 
-            if ( String.IsNullOrEmpty(text2) ) {
+            if ( String.IsNullOrEmpty(displayText) ) {
                 SetError("Error in Line " + (index+1) + ", TextToDisplay is empty");
                 return;
             }

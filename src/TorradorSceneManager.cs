@@ -246,18 +246,18 @@ public class TorradorSceneManager : MonoBehaviour {
     #endregion
 
     void CleanupRogueObjects () {
-        int amounClaned = 0;
+        int amountCleaned = 0;
         for (int i = 0; i < SceneObjects.Count; i++) {
             if (SceneObjects[i].IsAlive) {
                 // Also destroys objects that moved into another scene, since any live tracked
                 // object is included.
                 Destroy(SceneObjects[i].Target as Object);
-                amounClaned++;
+                amountCleaned++;
             }
         }
         
         SceneObjects.Clear();
-        Debug.Log("cleaned up " + amounClaned + " 'rogue' objects");
+        Debug.Log("cleaned up " + amountCleaned + " 'rogue' objects");
 
     }
 

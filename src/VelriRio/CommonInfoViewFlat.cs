@@ -24,7 +24,7 @@ namespace VelriRio {
         }
 
         public void OnDescriptionEndEdit(string value) {
-            commonInfoViewModel.SetDexcription(value);
+            commonInfoViewModel.SetDescription(value);
         }
 
         public void OnLoopingToggled(bool value) {

@@ -57,7 +57,7 @@ namespace VelriRio {
             CurrentSessionModel.Title = _name;
         }
 
-        public void SetDexcription(string inputDescriptionText) {
+        public void SetDescription(string inputDescriptionText) {
             _description = inputDescriptionText;
             CurrentSessionModel.Description = _description;
         }

@@ -10,7 +10,7 @@ namespace VelriRio {
         private bool _saveSessionEnabled;
         private bool _saveAsEnabled;
         private bool _transferWirelessEnabled;
-        private bool _finalizrSessionEnabled;
+        private bool _finalizeSessionEnabled;
         private IRibbonMenuView ribbonMenuView;
 
         private bool NewSessionEnabled {
@@ -63,10 +63,10 @@ namespace VelriRio {
             }
         }
 
-        private bool FinalizrSessionEnabled {
-            get => _finalizrSessionEnabled;
+        private bool FinalizeSessionEnabled {
+            get => _finalizeSessionEnabled;
             set {
-                _finalizrSessionEnabled = value;
+                _finalizeSessionEnabled = value;
                 if (ribbonMenuView != null) {
                     ribbonMenuView.SetFinalizeSessionEnabled(value);
                 }
@@ -81,7 +81,7 @@ namespace VelriRio {
             SaveSessionEnabled = false;
             SaveAsEnabled = false;
             TransferWirelessEnabled = true;
-            FinalizrSessionEnabled = false;
+            FinalizeSessionEnabled = false;
 
             // Registered after the initial state is set, so an early event cannot be overwritten
             // by these defaults.
@@ -96,7 +96,7 @@ namespace VelriRio {
             SaveSessionEnabled = false;
             SaveAsEnabled = true;
             TransferWirelessEnabled = true;
-            FinalizrSessionEnabled = true;
+            FinalizeSessionEnabled = true;
         }
 
         public void OnEvent (CurrentSessionModel.SessionUpdatedSaveStatusEvent e) {

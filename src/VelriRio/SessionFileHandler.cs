@@ -38,7 +38,7 @@ namespace VelriRio {
         public static void SaveSessionFile(Session_1_1 session, string filePath) {
             Directory.CreateDirectory(TempFolder);
             File.WriteAllText(Path.Combine(TempFolder, SESSION_JSON), JsonUtility.ToJson(session.getSessionCore()));
-            File.WriteAllText(Path.Combine(TempFolder, ADDENDUM_V1_JSON), JsonUtility.ToJson(session.getAddedndumV1()));
+            File.WriteAllText(Path.Combine(TempFolder, ADDENDUM_V1_JSON), JsonUtility.ToJson(session.getAddendumV1()));
             if (File.Exists(filePath)) {
                 File.Delete(filePath);
             }
