@@ -193,8 +193,7 @@ public class SessionTransmissionController : MonoBehaviour
 
     private string GetServerInfo()
     {
-        var s = "unknown";
-        return s;
+        return "unknown";
     }
 
     public void OnServerButton0Click()

@@ -294,7 +294,7 @@ public class SessionTransmitter : MonoBehaviour
                 else
                 {
                     currentlyReceivingFileStream.Write(msg.data, 0, msg.data.Length);
-                    var progress = ((float) currentlyReceivingFileStream.Length / (float) currentlyReceivingFileInfo.fileSize);
+                    var progress = ((float) currentlyReceivingFileStream.Length / currentlyReceivingFileInfo.fileSize);
                     SetStatusString("transfer in progress: " + (progress * 100) + "% of " + (float)currentlyReceivingFileInfo.fileSize/1048576f + "MB");
                 }
                 break;
@@ -442,7 +442,7 @@ public class SessionTransmitter : MonoBehaviour
                 }
                 currentPos += readLengthFile;
                 server.Send(currentClientConnectionId, dataToSend);
-                currentProgressF = ((float) currentPos) / fileSizeF;
+                currentProgressF = currentPos / fileSizeF;
                 SetStatusString("Reading/Sending File: " + (currentProgressF * 100) + " % done...");
                 if (++messagesSentThisFrame >= messagesToSendPerFrame)
                 {

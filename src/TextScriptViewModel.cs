@@ -133,8 +133,8 @@ public class TextScriptViewModel : MonoBehaviour
 
             // Invariant culture and AllowDecimalPoint only: "1.5" parses, while "1,5" or "-1" do
             // not.
-            bool startParse = double.TryParse(csv[0].Trim(), NumberStyles.AllowDecimalPoint, (IFormatProvider)NumberFormatInfo.InvariantInfo, out startTime);
-            bool stayParse = double.TryParse(csv[1].Trim(), NumberStyles.AllowDecimalPoint, (IFormatProvider)NumberFormatInfo.InvariantInfo, out stayTime);
+            bool startParse = double.TryParse(csv[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out startTime);
+            bool stayParse = double.TryParse(csv[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out stayTime);
             string displayText = csv[2].TrimStart(); // First delete begin Whitespace or Tabs
             
             if( startParse == false ) {

@@ -154,7 +154,7 @@ public class TorradorSceneManager : MonoBehaviour {
         
         List<GameObject> sceneObjectsToReturn = new List<GameObject>();
         
-        GameObject[] objects = (GameObject[]) Object.FindObjectsOfType(typeof(GameObject));
+        GameObject[] objects = FindObjectsOfType<GameObject>();
         foreach (GameObject o in objects) {
             if(o.scene.name.Equals(sceneName))
                 sceneObjectsToReturn.Add(o);

@@ -48,8 +48,7 @@ public class WifiTransferView : MonoBehaviour
     public void Update()
     {
         // Polled every frame, so the status text follows the controller without events.
-        string statusStr = _sessionTransmissionController.getStatusString();
-        status.text = statusStr.ToString();
+        status.text = _sessionTransmissionController.getStatusString();
     }
 
     #endregion

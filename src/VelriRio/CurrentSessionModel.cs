@@ -352,9 +352,8 @@ namespace VelriRio {
         }
         
         private static Sprite LoadSprite(byte[] iconData, string fileName) {            
-            byte[] imageData = iconData; 
             Texture2D texture = new Texture2D(2, 2); 
-            texture.LoadImage(imageData);
+            texture.LoadImage(iconData);
             Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
             // The sprite is named after its file name.
             sprite.name = fileName;
